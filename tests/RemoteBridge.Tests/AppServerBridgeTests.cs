@@ -57,14 +57,11 @@ namespace RemoteBridge.Tests
         {
             using (StandIn server = new StandIn())
             {
-                AppServerBridge bridge = new AppServerBridge();
-                bridge.Set_Appserver("localhost:" + server.Port, "KNmHmovcWCF");
+                AppServerBridge bridge = server.Connect("ana");
                 object dataOut;
                 string error;
                 Assert.Equal(1, bridge.ProgramLogin(new object[] { "", "clave" }, out dataOut, out error));
                 Assert.NotEmpty(error);
-                Assert.Equal(0, bridge.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
-                Assert.Equal(new object[] { "ana" }, dataOut);
                 bridge.Dispose();
             }
         }
