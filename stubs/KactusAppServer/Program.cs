@@ -137,7 +137,7 @@ namespace KactusAppServer
             ServiceHost host = new ServiceHost(typeof(AppServerService));
             // Mono's listener can miss a connection that comes in just as it starts to wait for one, and takes it up
             // when that wait, as long as ReceiveTimeout, ends; NetTcpBinding's transaction flow element hides that timeout.
-            CustomBinding binding = new CustomBinding(new NetTcpBinding(SecurityMode.None));
+            CustomBinding binding = new CustomBinding(new NetTcpBinding(SecurityMode.Transport));
             binding.Elements.Remove<TransactionFlowBindingElement>();
             binding.ReceiveTimeout = TimeSpan.FromSeconds(1);
             host.AddServiceEndpoint(typeof(IAppServerService), binding, address);

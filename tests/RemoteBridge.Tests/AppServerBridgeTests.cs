@@ -156,6 +156,7 @@ namespace RemoteBridge.Tests
             {
                 AppServerBridge reconnecting = server.Connect("ana");
                 AppServerBridge plain = server.Connect("ana");
+                AppServerBridge saving = server.Connect("ana");
                 server.Dispose();
                 server.Start();
 
@@ -165,6 +166,14 @@ namespace RemoteBridge.Tests
                 Assert.Equal(new object[] { "SELECT 1" }, dataOut);
                 COMException ex = Assert.Throws<COMException>(() => plain.BuscarFechaServidor());
                 Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+
+                // A lost AS_ApplyUpdates may have been applied already: it is not sent again, the session is renewed.
+                int errorCount, recsOut;
+                object ownerData = null, parameters = DBNull.Value;
+                ex = Assert.Throws<COMException>(() => saving.AS_ApplyUpdates("dspLeer", new byte[] { 1 }, -1, out errorCount, ref ownerData));
+                Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+                ex = Assert.Throws<COMException>(() => saving.AS_GetRecords("dspLeer", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+                Assert.Equal("no data for provider dspLeer", ex.Message);
             }
         }
     }

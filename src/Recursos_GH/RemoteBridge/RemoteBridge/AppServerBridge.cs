@@ -36,21 +36,15 @@ namespace RemoteBridge
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-			catch (System.ServiceModel.CommunicationException)
+			catch (System.ServiceModel.CommunicationException ex)
 			{
 				InicializaServer();
-				rta = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (rta == null)
-					return DBNull.Value;
-				return rta;
+				throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
 			}
-			catch (TimeoutException)
+			catch (TimeoutException ex)
 			{
 				InicializaServer();
-				rta = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (rta == null)
-					return DBNull.Value;
-				return rta;
+				throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
 			}
 			catch (Exception ex)
             {
