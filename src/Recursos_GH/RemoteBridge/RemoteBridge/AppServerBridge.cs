@@ -17,8 +17,8 @@ namespace RemoteBridge
 		object g_data_out;
 		string g_Txterror;
 
-		string g_valueA;
-		string g_valueB;
+		string g_address;
+		string g_serviceName;
 
 		String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -480,17 +480,17 @@ namespace RemoteBridge
 
 		private void InicializaServer()
 		{
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_address, g_serviceName);
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror)==1) {
 				throw new System.Runtime.InteropServices.COMException(g_Txterror);
 			}
 		}
 
-		public void Set_Appserver(string valueA, string valueB)
+		public void Set_Appserver(string address, string serviceName)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
-			com = new ServiceWrapper<RemoteBridge.ServiceReference.IAppServerService>(valueA, valueB).Channel;
+			g_address = address;
+			g_serviceName = serviceName;
+			com = new ServiceWrapper<RemoteBridge.ServiceReference.IAppServerService>(address, serviceName).Channel;
 		}
 
 		private void OnChannelFaulted(object sender, EventArgs e)

@@ -6,12 +6,12 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA is the address of the application server (host or host:port), valueB the name of the service there.
-        public ServiceWrapper(string valueA, string valueB)
+        // address is the application server's host or host:port.
+        public ServiceWrapper(string address, string serviceName)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + "/" + valueB);
-            Channel = new ChannelFactory<T>(binding, address).CreateChannel();
+            EndpointAddress endpoint = new EndpointAddress("net.tcp://" + address + "/" + serviceName);
+            Channel = new ChannelFactory<T>(binding, endpoint).CreateChannel();
         }
     }
 }
