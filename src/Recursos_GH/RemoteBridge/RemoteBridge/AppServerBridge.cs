@@ -24,10 +24,9 @@ namespace RemoteBridge
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-		    object rta;
 			try
             {
-				rta = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+				object rta = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 				if (rta == null)
 					return DBNull.Value;
 				return rta;
@@ -63,7 +62,7 @@ namespace RemoteBridge
             {
                 Params = "";
             }
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 array = (object[])Params;
             }
@@ -247,9 +246,8 @@ namespace RemoteBridge
 			try
 			{
 				g_data_in = p_data_in;
-				object[] pDataIN = (object[])p_data_in;
 				object[] pDataOUT;
-				int rta = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+				int rta = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
 				p_data_out = pDataOUT;
 				return rta;
 			}
@@ -259,13 +257,13 @@ namespace RemoteBridge
 			}
 			catch (System.ServiceModel.CommunicationException ex)
 			{
-				p_data_out = 0; ;
+				p_data_out = 0;
 				p_txtError = ex.Message;
 				return 0;
 			}
 			catch (TimeoutException ex)
 			{
-				p_data_out = 0; ;
+				p_data_out = 0;
 				p_txtError = ex.Message;
 				return 0;
 			}
@@ -366,9 +364,8 @@ namespace RemoteBridge
         {
 			try
 			{
-				object[] pArrPrograma2 = (object[])pArrPrograma;
 				object[] pDataOUT2;
-				com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
+				com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT2);
 				pDataOUT = pDataOUT2;
 			}
 			catch (System.ServiceModel.FaultException ex)
@@ -393,9 +390,7 @@ namespace RemoteBridge
         {
 			try
 			{
-				object[] pDataIN2 = (object[])pDataIN;
-				int rta = com.GenerarRMT(pDataIN2);
-				return rta;
+				return com.GenerarRMT((object[])pDataIN);
 			}
 			catch (System.ServiceModel.FaultException ex)
 			{
@@ -419,8 +414,7 @@ namespace RemoteBridge
         {
 			try
 			{
-				object[] pDataIN2 = (object[])pDataIN;
-				com.AsignaEmpresa(pDataIN2);
+				com.AsignaEmpresa((object[])pDataIN);
 			}
 			catch (System.ServiceModel.FaultException ex)
 			{
@@ -444,9 +438,8 @@ namespace RemoteBridge
         {
 			try
 			{
-				object[] pDataIN2 = (object[])pDataIN;
 				object[] pDataOUT2;
-				int rta = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+				int rta = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
 				pDataOUT = pDataOUT2;
 				return rta;
 			}
@@ -457,18 +450,16 @@ namespace RemoteBridge
 			catch (System.ServiceModel.CommunicationException)
 			{
 				InicializaServer();
-				object[] pDataIN2 = (object[])pDataIN;
 				object[] pDataOUT2;
-				int rta = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+				int rta = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
 				pDataOUT = pDataOUT2;
 				return rta;
 			}
 			catch (TimeoutException)
 			{
 				InicializaServer();
-				object[] pDataIN2 = (object[])pDataIN;
 				object[] pDataOUT2;
-				int rta = com.EjecutarSQL(pDataIN2, out pDataOUT2, out pStError);
+				int rta = com.EjecutarSQL((object[])pDataIN, out pDataOUT2, out pStError);
 				pDataOUT = pDataOUT2;
 				return rta;
 			}
