@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
-using RemoteBridge;
 using Xunit;
 
 namespace RemoteBridge.Tests
